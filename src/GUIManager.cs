@@ -238,6 +238,7 @@ public class GUIManager : MonoBehaviour {
     }
 
     public void ChoosePlanet(int num) {
+        DifficultyManager.Instance.ChoosedPlanetNum = num;
         for(int i = 0; i < PlanetButtons.Length; i++) {
             if(i != num)
                 PlanetButtons[i].BestBubble.DOScale(0, 0.3f).SetUpdate(true);
