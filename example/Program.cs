@@ -49,7 +49,7 @@ static class Program {
                 case "planet" when gui.PlanetButtons[num].blocker.activeSelf: gui.ChoosePlanetBlocker(num); break;
                 case "planet": gui.ChoosePlanet(num); break;
                 case "wait":
-                    for(int i = 0; i < arg * 60; i++)
+                    for(int i = 0; i < MathF.Round(arg * 60); i++)
                         Engine.Frame(1 / 60f);
                     break;
                 default: Console.WriteLine("taps: start, second, restart, home, garage, back, rate, die, planet N, background, wait S"); break;

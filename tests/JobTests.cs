@@ -66,7 +66,7 @@ public class JobTests {
 
     [Fact]
     public void DeathStopsRunAndSavesNewBest() {
-        var s = States("start;wait 5;die;wait 2");
+        var s = States("start;wait 5.5;die;wait 2");
         Has(s[3], "timeScale=0", "camZ=-8", "rig=" + Get(s[2], "rig"), "score=" + Score(s[2]), "death=1,1,1",
             "secondActive=True", "best0=" + Best(Score(s[2])), "share0=" + Best(Score(s[2])));
     }
