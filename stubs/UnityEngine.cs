@@ -10,6 +10,7 @@ namespace UnityEngine;
 public static class Engine {
     static readonly List<MonoBehaviour> behaviours = new();
     static float fixedTime;
+    internal static int frameCount;
 
     internal static void Add(MonoBehaviour behaviour) {
         behaviours.Add(behaviour);
@@ -22,6 +23,7 @@ public static class Engine {
 
     // Runs one frame of the given length in seconds.
     public static void Frame(float seconds) {
+        frameCount++;
         Time.unscaledDeltaTime = seconds;
         SceneManagement.SceneManager.Tick();
         foreach(var b in Live().FindAll(b => !b.started)) {
@@ -122,12 +124,14 @@ public class MonoBehaviour : Behaviour {
 public class Coroutine {
     internal IEnumerator routine;
     internal bool done;
+    int frame;
     float until;
 
-    internal bool Ready => !done && Time.time >= until
+    internal bool Ready => !done && Engine.frameCount > frame && Time.time >= until
         && !(routine.Current is Coroutine inner && !inner.done);
 
     internal void Step() {
+        frame = Engine.frameCount;
         done = !routine.MoveNext();
         if(routine.Current is WaitForSeconds wait)
             until = Time.time + wait.seconds;
