@@ -70,7 +70,7 @@ public class GUIManager : MonoBehaviour {
         ShowMenu(MainMenuElements, true);
     }
 
-    private void ShowMenu(Transform[] objects, bool flag, float delay = 0.05f, bool Menu = false) {
+    private void ShowMenu(Transform[] objects, bool flag, float delay = 0.05f, bool hidePreview = false) {
         // SetUpdate(true) runs the sequence on unscaled time, so menus still animate while
         // Time.timeScale is 0 from Awake or after death.
         var CurSeq = DOTween.Sequence().SetUpdate(true);
@@ -85,13 +85,13 @@ public class GUIManager : MonoBehaviour {
             else
                 CurSeq.Insert(delay * i, objects[i].DOScale(flag ? 1 : 0, 0.5f).SetEase(flag ? Ease.OutBack : Ease.InBack).OnComplete(() => {
                     shopFlag = true;
-                    if(Menu)
-                        HidePreview(false);
+                    if(hidePreview)
+                        ShowPreview(false);
                 }));
         }
     }
 
-    private void HidePreview(bool flag) {
+    private void ShowPreview(bool flag) {
         PreviewCam.gameObject.SetActive(flag);
         SkinPreview.gameObject.SetActive(flag);
     }
@@ -175,7 +175,7 @@ public class GUIManager : MonoBehaviour {
     }
 
     private void OnGameOver() {
-        HidePreview(true);
+        ShowPreview(true);
         CurrentScore.enabled = false;
         RefreshMenuScores(DifficultyManager.Instance.ChoosedPlanetNum);
 
@@ -299,7 +299,7 @@ public class GUIManager : MonoBehaviour {
 
         // With four menu elements the preview hides at 0.8 * 4 * 0.8 = 2.56 s of unscaled time.
         var CurSeq = DOTween.Sequence().SetUpdate(true).InsertCallback(0.8f * MainMenuElements.Length * 0.8f, () => {
-            HidePreview(false);
+            ShowPreview(false);
         });
 
         EventManager.GameStart();
