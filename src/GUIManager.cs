@@ -70,7 +70,7 @@ public class GUIManager : MonoBehaviour {
         ShowMenu(MainMenuElements, true);
     }
 
-    private void ShowMenu(Transform[] objects, bool flag, float delay = 0.05f, bool hidePreview = false) {
+    private void ShowMenu(Transform[] objects, bool show, float delay = 0.05f, bool hidePreview = false) {
         // SetUpdate(true) runs the sequence on unscaled time, so menus still animate while
         // Time.timeScale is 0 from Awake or after death.
         var CurSeq = DOTween.Sequence().SetUpdate(true);
@@ -81,9 +81,9 @@ public class GUIManager : MonoBehaviour {
             // Only the last element's tween carries the completion callback, so shopFlag is reset
             // and the preview hidden once the whole staggered menu has finished.
             if(i != objects.Length - 1)
-                CurSeq.Insert(delay * i, objects[i].DOScale(flag ? 1 : 0, 0.5f).SetEase(flag ? Ease.OutBack : Ease.InBack));
+                CurSeq.Insert(delay * i, objects[i].DOScale(show ? 1 : 0, 0.5f).SetEase(show ? Ease.OutBack : Ease.InBack));
             else
-                CurSeq.Insert(delay * i, objects[i].DOScale(flag ? 1 : 0, 0.5f).SetEase(flag ? Ease.OutBack : Ease.InBack).OnComplete(() => {
+                CurSeq.Insert(delay * i, objects[i].DOScale(show ? 1 : 0, 0.5f).SetEase(show ? Ease.OutBack : Ease.InBack).OnComplete(() => {
                     shopFlag = true;
                     if(hidePreview)
                         ShowPreview(false);
@@ -91,14 +91,14 @@ public class GUIManager : MonoBehaviour {
         }
     }
 
-    private void ShowPreview(bool flag) {
-        PreviewCam.gameObject.SetActive(flag);
-        SkinPreview.gameObject.SetActive(flag);
+    private void ShowPreview(bool show) {
+        PreviewCam.gameObject.SetActive(show);
+        SkinPreview.gameObject.SetActive(show);
     }
 
-    public void PopElement(bool flag, float time = 0.8f, params Transform[] objects) {
+    public void PopElement(bool show, float time = 0.8f, params Transform[] objects) {
         foreach(var curObj in objects)
-            curObj.DOScale((flag ? 1 : 0), time).SetUpdate(true).SetEase(flag ? Ease.OutBack : Ease.InBack);
+            curObj.DOScale((show ? 1 : 0), time).SetUpdate(true).SetEase(show ? Ease.OutBack : Ease.InBack);
     }
 
     private void SetStartValues() {
@@ -225,12 +225,12 @@ public class GUIManager : MonoBehaviour {
         CurSeq.Append(DOTween.To(() => Time.timeScale, x => Time.timeScale = x, 1, 1).SetEase(Ease.OutCubic));
     }
 
-    private void ShowDeathMenu(bool flag) {
+    private void ShowDeathMenu(bool show) {
         // The first death element is shown only while a second chance is still available.
-        if(flag)
+        if(show)
             DeathScreenElements[0].gameObject.SetActive(GameManager.Instance.CanUseSecondChance);
 
-        PopElement(flag, 0.3f, DeathScreenElements);
+        PopElement(show, 0.3f, DeathScreenElements);
     }
 
     private void Update() {
@@ -287,9 +287,9 @@ public class GUIManager : MonoBehaviour {
         }
     }
 
-    private void ShowCanvasGroup(bool flag = true, float time = 0f, params CanvasGroup[] group) {
+    private void ShowCanvasGroup(bool show = true, float time = 0f, params CanvasGroup[] group) {
         foreach(CanvasGroup curCG in group)
-            StartCoroutine(ShowCG(curCG, flag, time));
+            StartCoroutine(ShowCG(curCG, show, time));
     }
 
     public void StartButton() {
@@ -321,7 +321,7 @@ public class GUIManager : MonoBehaviour {
         DeathScreen.interactable = false;
     }
 
-    public void GarageButton(bool flag) {
+    public void GarageButton(bool back) {
         // shopFlag blocks switching again until the last element of a ShowMenu call completes.
         if(!shopFlag)
             return;
@@ -330,23 +330,23 @@ public class GUIManager : MonoBehaviour {
 
         var CurSeq = DOTween.Sequence().SetUpdate(true);
 
-        if(!flag) {
+        if(!back) {
             CurSeq.AppendCallback(() => {
-                ShowMenu(MainMenuElements, flag);
+                ShowMenu(MainMenuElements, back);
             });
             // The shop scales in one second after the main menu starts leaving; going back uses
             // 0.8 s.
             CurSeq.InsertCallback(1f, () => {
-                ShowMenu(ShopElements, !flag);
+                ShowMenu(ShopElements, !back);
             });
             ShopManager.Instance.UpdateSelectButton();
         }
         else {
             CurSeq.AppendCallback(() => {
-                ShowMenu(ShopElements, !flag);
+                ShowMenu(ShopElements, !back);
             });
             CurSeq.InsertCallback(0.8f, () => {
-                ShowMenu(MainMenuElements, flag);
+                ShowMenu(MainMenuElements, back);
             });
             ShopManager.Instance.BackButton();
         }
