@@ -281,8 +281,7 @@ public class GUIManager : MonoBehaviour {
             // Unscaled time lets the fade run while the game is paused; t may overshoot 1, which
             // Lerp clamps.
             t += Time.unscaledDeltaTime * (1 / time);
-            float newAlpha = Mathf.Lerp(startAlpha, targetAlpha, t);
-            CG.alpha = newAlpha;
+            CG.alpha = Mathf.Lerp(startAlpha, targetAlpha, t);
             yield return new WaitForEndOfFrame();
         }
     }
@@ -298,7 +297,7 @@ public class GUIManager : MonoBehaviour {
             return;
 
         // With four menu elements the preview hides at 0.8 * 4 * 0.8 = 2.56 s of unscaled time.
-        var CurSeq = DOTween.Sequence().SetUpdate(true).InsertCallback(0.8f * MainMenuElements.Length * 0.8f, () => {
+        DOTween.Sequence().SetUpdate(true).InsertCallback(0.8f * MainMenuElements.Length * 0.8f, () => {
             ShowPreview(false);
         });
 
