@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 // Each test runs the start afresh, as its user does, with its taps separated by ';'.
-public class JobTests {
+public class GameTests {
     static string[] Run(string taps) {
         using var example = Process.Start(new ProcessStartInfo("dotnet", AppContext.BaseDirectory + "Example.dll") {
             RedirectStandardInput = true, RedirectStandardOutput = true
