@@ -33,10 +33,10 @@ public class StartManager : MonoBehaviour
 			yield return null;
         }
 
-		yield return StartCoroutine(ActiveScene());
+		yield return StartCoroutine(ActivateScene());
 	}
 
-	IEnumerator ActiveScene()
+	IEnumerator ActivateScene()
     {
 		startProgress = true;
 		lastTime = Time.time;
