@@ -34,7 +34,7 @@ static class Program {
 
         for(string line; (line = Console.ReadLine()) != null; PrintState()) {
             var tap = line.Split(' ');
-            float arg = tap.Length > 1 ? float.Parse(tap[1]) : 0;
+            float.TryParse(tap[^1], out float arg);
             int num = (int)arg;
             switch(tap[0]) {
                 case "start": gui.StartButton(); break;
@@ -52,7 +52,7 @@ static class Program {
                     for(int i = 0; i < MathF.Round(arg * 60); i++)
                         Engine.Frame(1 / 60f);
                     break;
-                default: Console.WriteLine("taps: start, second, restart, home, garage, back, rate, die, planet N, background, wait S"); break;
+                case "crystals": gui.ChangeCrystals(line[9..]); break;
             }
         }
     }
@@ -113,6 +113,6 @@ static class Program {
             state += $" best{i}={planet.BestText.text} share{i}={gui.ShareBest[i].text} open{i}={planet.ScoreToOpenText?.text} blocker{i}={planet.blocker.activeSelf}"
                 + $" bestBubble{i}={F(planet.BestBubble.localScale.x)} info{i}={(planet.InfoBubble == null ? "-" : F(planet.InfoBubble.localScale.x))}";
         }
-        Console.WriteLine((state + $" bg={gui.BGButton.enabled} select={shop.SelectButton.interactable}").Replace("\n", "\\n"));
+        Console.WriteLine((state + $" bg={gui.BGButton.enabled} select={shop.SelectButton.interactable} crystals={gui.Crystals.text}").Replace("\n", "\\n"));
     }
 }

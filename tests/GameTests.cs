@@ -126,6 +126,11 @@ public class GameTests {
     }
 
     [Fact]
+    public void CrystalsCounterShowsItsText() {
+        Has(States("crystals 120")[0], "crystals=120");
+    }
+
+    [Fact]
     public void RateOpensTheStorePage() {
         Assert.Contains("OpenURL market://details?id=com.example.spacegame", Run("rate"));
     }
